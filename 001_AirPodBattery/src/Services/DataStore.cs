@@ -16,7 +16,7 @@ namespace AirPodBattery.Services
             IServerConnectionData serverData = new ServerConnectionData
             {
                 ApplicationID = "YOUR_PARSE_APPLICATION_ID",
-                ServerURI = "https://parseapi.back4app.com/",
+                ServerURI = Environment.GetEnvironmentVariable("PARSE_SERVER_URI") ?? "https://parseapi.back4app.com/",
                 MasterKey = "YOUR_PARSE_MASTER_KEY",
                 Key = "YOUR_PARSE_CLIENT_KEY"
             };

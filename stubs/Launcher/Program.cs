@@ -1,0 +1,1 @@
+Stubs.Launcher.Main(typeof(AirPodBatteryMobile.Droid.MainActivity).Assembly, System.Console.In);
