@@ -51,7 +51,7 @@ namespace Stubs
     public class Launcher
     {
         const int IdleMilliseconds = 1000;
-        readonly List<(string line, Action tap)> controls = new List<(string, Action)>();
+        readonly List<(string line, string text, Action tap)> controls = new List<(string, string, Action)>();
         readonly List<InputView> fields = new List<InputView>();
         readonly Dictionary<ItemsView, List<View>> rows = new Dictionary<ItemsView, List<View>>();
 
@@ -96,7 +96,7 @@ namespace Stubs
                 switch (words[0])
                 {
                     case "tap":
-                        var control = controls.FirstOrDefault(c => c.line.EndsWith(": " + argument) || c.line.Contains(": " + argument + " ("));
+                        var control = controls.FirstOrDefault(c => c.text == argument);
                         if (control.tap != null) control.tap();
                         else Console.WriteLine(control.line == null ? $"Nothing to tap named {argument}" : control.line + " is not tapped");
                         break;
@@ -140,7 +140,7 @@ namespace Stubs
             foreach (var tab in shell.CurrentItem.Items)
             {
                 screen.Append(tab == section ? $" [{tab.Title}]" : $" {tab.Title}");
-                controls.Add(("Tab: " + tab.Title, () => shell.CurrentItem.CurrentItem = tab));
+                Show("Tab", tab.Title, () => shell.CurrentItem.CurrentItem = tab);
             }
             screen.AppendLine();
             Describe(page);
@@ -158,30 +158,32 @@ namespace Stubs
             switch (element)
             {
                 case Label label:
-                    controls.Add(("Label: " + label.Text, tap == null ? null : () => tap.SendTapped(label)));
+                    Show("Label", label.Text, tap == null ? null : () => tap.SendTapped(label));
                     return;
                 case Button button:
-                    controls.Add(("Button: " + button.Text + (button.IsEnabled ? "" : " (disabled)"), button.IsEnabled ? button.SendClicked : null));
+                    Show("Button", button.Text, button.IsEnabled ? button.SendClicked : null, button.IsEnabled ? "" : " (disabled)");
                     return;
                 case Image image when image.Source is FileImageSource file:
-                    controls.Add(("Image: " + file.File, null));
+                    Show("Image", file.File);
                     return;
                 case InputView field:
                     fields.Add(field);
-                    controls.Add(($"Field {fields.Count}: " + field.Text, null));
+                    Show("Field " + fields.Count, field.Text);
                     return;
                 case ItemsView items:
                     foreach (var row in MakeRows(items))
                     {
                         var rowTap = row.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                         var text = string.Join(" ", Labels(row).Select(l => l.Text));
-                        controls.Add(("Row: " + text, rowTap == null ? null : () => rowTap.SendTapped(row)));
+                        Show("Row", text, rowTap == null ? null : () => rowTap.SendTapped(row));
                     }
                     return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Describe(child);
         }
+
+        void Show(string kind, string text, Action tap = null, string note = "") => controls.Add(($"{kind}: {text}{note}", text, tap));
 
         static IEnumerable<Label> Labels(Element element) =>
             element is Label label ? new[] { label } : ((IElementController)element).LogicalChildren.SelectMany(Labels);
