@@ -108,13 +108,13 @@ namespace AirPodBattery.Services
 
         public async Task SavePhoneUser(string userId)
         {
-            var ParseObject = new ParseObject("PhoneUser") {
+            var phoneUser = new ParseObject("PhoneUser") {
                 ["phoneUserId"] = userId,
                 ["isConnected"] = false,
                 ["isSubscribed"] = false
             };
 
-            await ParseObject.SaveAsync();
+            await phoneUser.SaveAsync();
         }
 
         public async Task<ParseObject> GetPhoneUser()

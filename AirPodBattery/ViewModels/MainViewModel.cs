@@ -242,16 +242,15 @@ namespace AirPodBattery.ViewModels
         /// Converts bytes to uppercase hex: high nibble first, then low. For example 0x3A becomes
         /// "3A".
         /// </summary>
-        private string decodeHex(byte[] bArr)
+        private string decodeHex(byte[] bytes)
         {
-            char[] cArr = new char[bArr.Length * 2];
-            for (int i = 0; i < bArr.Length; i++)
+            char[] chars = new char[bytes.Length * 2];
+            for (int i = 0; i < bytes.Length; i++)
             {
-                int i2 = bArr[i] & 255;
-                cArr[i * 2] = this.hexCharset[i2 >> 4];
-                cArr[(i * 2) + 1] = this.hexCharset[i2 & 15];
+                chars[i * 2] = this.hexCharset[bytes[i] >> 4];
+                chars[(i * 2) + 1] = this.hexCharset[bytes[i] & 15];
             }
-            return new string(cArr);
+            return new string(chars);
         }
 
         /// <summary>
