@@ -23,8 +23,7 @@ namespace AirPodBattery.Services
             confirmConfig.Message = message;
             confirmConfig.OkText = "Yep";
             confirmConfig.CancelText = "Nope";
-            var res = await UserDialogs.Instance.ConfirmAsync(confirmConfig);
-            return res;
+            return await UserDialogs.Instance.ConfirmAsync(confirmConfig);
         }
     }
 }
