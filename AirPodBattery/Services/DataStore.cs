@@ -17,7 +17,6 @@ namespace AirPodBattery.Services
             {
                 ApplicationID = "YOUR_PARSE_APPLICATION_ID",
                 ServerURI = Environment.GetEnvironmentVariable("PARSE_SERVER_URI") ?? "https://parseapi.back4app.com/",
-                MasterKey = "YOUR_PARSE_MASTER_KEY",
                 Key = "YOUR_PARSE_CLIENT_KEY"
             };
 

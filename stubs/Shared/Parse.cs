@@ -17,7 +17,6 @@ namespace Parse.Abstractions.Infrastructure
         string ApplicationID { get; }
         string ServerURI { get; }
         string Key { get; }
-        string MasterKey { get; }
     }
 
     public interface IServiceHubMutator { }
@@ -30,7 +29,6 @@ namespace Parse.Infrastructure
         public string ApplicationID { get; set; }
         public string ServerURI { get; set; }
         public string Key { get; set; }
-        public string MasterKey { get; set; }
     }
 
     public class ServiceHub { }
@@ -79,7 +77,6 @@ namespace Parse
             server = new Uri(serverData.ServerURI.TrimEnd('/') + "/");
             http.DefaultRequestHeaders.Add("X-Parse-Application-Id", serverData.ApplicationID);
             if (serverData.Key != null) http.DefaultRequestHeaders.Add("X-Parse-Client-Key", serverData.Key);
-            if (serverData.MasterKey != null) http.DefaultRequestHeaders.Add("X-Parse-Master-Key", serverData.MasterKey);
         }
 
         public void Publicize() => Instance = this;
