@@ -30,6 +30,19 @@ namespace AirPodBattery.Tests
         }
 
         [Fact]
+        public async Task AFirstStartOfflineKeepsNoUserIdSoTheNextStartSignsUp()
+        {
+            var home = Phone.NewHome();
+            Phone.StartOffline(home);
+            Assert.Equal("0", Phone.UserId);
+
+            Phone.Start(home);
+
+            Assert.Single(await Phone.Find("_User", "username", Phone.UserId));
+            Assert.False((bool)(await Phone.PhoneUser())["isConnected"]);
+        }
+
+        [Fact]
         public async Task HasPairedDeviceFollowsConnectAndDisconnect()
         {
             Phone.Start(Phone.NewHome());

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -36,6 +37,21 @@ namespace AirPodBattery.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             InRange(devices);
             return Launcher.Start(typeof(MainActivity).Assembly);
+        }
+
+        /// <summary>Starts the app once in a process of its own, with no devices and its server out of reach, as on a phone offline.</summary>
+        public static void StartOffline(string home)
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            InRange();
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Launcher.dll")) { RedirectStandardInput = true };
+            start.Environment["PARSE_SERVER_URI"] = "http://127.0.0.1:9/parse/";
+            using (var launcher = Process.Start(start))
+            {
+                launcher.StandardInput.Close();
+                launcher.WaitForExit();
+            }
         }
 
         public static void InRange(params object[] devices)

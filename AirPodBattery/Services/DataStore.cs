@@ -65,14 +65,8 @@ namespace AirPodBattery.Services
 
         public async Task RegisterUser(string userId)
         {
-            try
-            {
-                await ParseClient.Instance.SignUpAsync(userId, userId);
-                await SavePhoneUser(userId);
-            }
-            catch (Exception)
-            {
-            }
+            await ParseClient.Instance.SignUpAsync(userId, userId);
+            await SavePhoneUser(userId);
         }
         
         public async Task ConnectPhoneToWatch(string watchUserId)

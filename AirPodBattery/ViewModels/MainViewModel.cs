@@ -219,20 +219,29 @@ namespace AirPodBattery.ViewModels
         }
 
         /// <summary>
-        /// Creates and registers a GUID user id on first run ("0" means none stored), then logs in;
-        /// later runs only log in.
+        /// On first run ("0" means none stored) registers a new GUID user id, stores it once registered
+        /// and logs in; a failed registration stores nothing, so the next run tries again. Later runs
+        /// only log in.
         /// </summary>
         public async void DoUser()
         {
             if (Preferences.Get("userId", "0") == "0")
             {
-                Preferences.Set("userId", Guid.NewGuid().ToString());
-                await DataStore.RegisterUser(Preferences.Get("userId", "0"));
-                await DataStore.LoginUser(Preferences.Get("userId", "0"));
+                string userId = Guid.NewGuid().ToString();
+                try
+                {
+                    await DataStore.RegisterUser(userId);
+                    Preferences.Set("userId", userId);
+                    await DataStore.LoginUser(userId);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                }
             }
             else
             {
-                DataStore.LoginUser(Preferences.Get("userId", "0"));
+                await DataStore.LoginUser(Preferences.Get("userId", "0"));
             }
         }
 
