@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -62,6 +64,31 @@ namespace AirPodBattery.Tests
             Assert.False((bool)phoneUser["isConnected"]);
             Assert.Null(phoneUser["connectedWatch"]);
             Assert.False((bool)(await Phone.WatchUser(watchUserId))["isConnected"]);
+        }
+
+        [Theory]
+        [InlineData("2A01", true)]      // no user id characteristic
+        [InlineData("2A00", false)]     // a user id that no WatchUser has
+        public async Task PairingAWatchWithNoKnownUserIdLeavesThePhoneUnpairedAndTheAppRunning(string characteristic, bool known)
+        {
+            var watchUserId = known ? await Phone.NewWatchUser() : "watch-nobody-has";
+            var app = Phone.Start(Phone.NewHome(), new
+            {
+                name = "Galaxy Watch",
+                serviceData = "19191122",
+                characteristics = new[] { new { service = "180A", characteristic, value = watchUserId } }
+            });
+            app.Input("tap Settings");
+
+            var output = Console.Out;
+            var console = new StringWriter();
+            Console.SetOut(console);
+            try { app.Input("tap Pair new Galaxy Watch"); }
+            finally { Console.SetOut(output); }
+
+            Assert.DoesNotContain("Unhandled", console.ToString());
+            Assert.StartsWith("== Pairing ==", app.Screen);
+            Assert.False((bool)(await Phone.PhoneUser())["isConnected"]);
         }
     }
 }

@@ -106,7 +106,7 @@ namespace AirPodBattery.ViewModels
                 Console.WriteLine("DoBtBle  5");
 
                 Console.WriteLine("DoBtBle  6");
-                byte[] posbytes = await characteristic.ReadAsync();
+                byte[] posbytes = characteristic == null ? null : await characteristic.ReadAsync();
 
                 Console.WriteLine("DoBtBle  7");
 
@@ -139,7 +139,15 @@ namespace AirPodBattery.ViewModels
 
             AlertShown = true;
 
-            await DataStore.ConnectPhoneToWatch(uid);
+            try
+            {
+                await DataStore.ConnectPhoneToWatch(uid);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                return;
+            }
 
             var alertService = DependencyService.Resolve<IAlertService>();
             
