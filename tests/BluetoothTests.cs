@@ -72,12 +72,7 @@ namespace AirPodBattery.Tests
         public async Task PairingAWatchWithNoKnownUserIdLeavesThePhoneUnpairedAndTheAppRunning(string characteristic, bool known)
         {
             var watchUserId = known ? await Phone.NewWatchUser() : "watch-nobody-has";
-            var app = Phone.Start(Phone.NewHome(), new
-            {
-                name = "Galaxy Watch",
-                serviceData = "19191122",
-                characteristics = new[] { new { service = "180A", characteristic, value = watchUserId } }
-            });
+            var app = Phone.Start(Phone.NewHome(), Phone.Watch(watchUserId, characteristic));
             app.Input("tap Settings");
 
             var output = Console.Out;

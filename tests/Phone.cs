@@ -28,23 +28,27 @@ namespace AirPodBattery.Tests
             server.DefaultRequestHeaders.Add("X-Parse-Master-Key", "YOUR_PARSE_MASTER_KEY");
         }
 
-        /// <summary>A fresh HOME is a fresh install; the given devices are the ones in range.</summary>
+        /// <summary>A fresh HOME is a fresh install.</summary>
         public static string NewHome() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid())).FullName;
 
-        public static Launcher Start(string home, params object[] devices)
+        /// <summary>The phone is the one in home, and the given devices are the ones in range.</summary>
+        static void UsePhone(string home, object[] devices)
         {
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             InRange(devices);
+        }
+
+        public static Launcher Start(string home, params object[] devices)
+        {
+            UsePhone(home, devices);
             return Launcher.Start(typeof(MainActivity).Assembly);
         }
 
         /// <summary>Starts the app once in a process of its own, with no devices and its server out of reach, as on a phone offline.</summary>
         public static void StartOffline(string home)
         {
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            InRange();
+            UsePhone(home, new object[0]);
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Launcher.dll")) { RedirectStandardInput = true };
             start.Environment["PARSE_SERVER_URI"] = "http://127.0.0.1:9/parse/";
             using (var launcher = Process.Start(start))
@@ -61,11 +65,12 @@ namespace AirPodBattery.Tests
             Environment.SetEnvironmentVariable("SIMULATED_DEVICES", file);
         }
 
-        public static object Watch(string watchUserId) => new
+        /// <summary>A watch in pairing mode whose service 180A holds watchUserId under the given characteristic.</summary>
+        public static object Watch(string watchUserId, string characteristic = "2A00") => new
         {
             name = "Galaxy Watch",
             serviceData = "19191122",
-            characteristics = new[] { new { service = "180A", characteristic = "2A00", value = watchUserId } }
+            characteristics = new[] { new { service = "180A", characteristic, value = watchUserId } }
         };
 
         public static string UserId => Xamarin.Essentials.Preferences.Get("userId", "0");
